@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class Scanner : MonoBehaviour
+{
+    public void OnScanningUpdate()
+    {
+    }
+}
