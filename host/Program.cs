@@ -89,10 +89,11 @@ public static class Program
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    // Found by name anywhere in the loaded scene, active or not.
+    // Found by name anywhere in the loaded scene, active or not; "a/b" is b under the first a.
     private static GameObject _Find(string name)
     {
-        var go = Engine.Find<Transform>(true).Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        string[] path = name.Split('/', 2);
+        var go = Engine.Find<Transform>(true).Select(t => path.Length == 1 ? t : t.name == path[0] ? t.Find(path[1]) : null).FirstOrDefault(t => t != null && t.name == path[path.Length - 1])?.gameObject;
         if (go == null)
         {
             Engine.Print("error: no object " + name);

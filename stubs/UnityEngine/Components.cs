@@ -35,10 +35,10 @@ namespace UnityEngine
             return transform.position + transform.rotation * p;
         }
 
+        // From a perspective camera's position through the screen point.
         public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, 1));
-            return orthographic ? new Ray(far, transform.forward) : new Ray(transform.position, far - transform.position);
+            return new Ray(transform.position, ScreenToWorldPoint(new Vector3(position.x, position.y, 1)) - transform.position);
         }
     }
 
