@@ -34,7 +34,8 @@ public class PlayTests
             // Idle after the loop limit, or 1.2 s after DiedOver (0.9 s into Die).
             Game.Run("wait 1.5");
             Assert.Equal(action == "Die" ? "Die" : "Idle", anim.state);
-            Game.Run("wait 0.15");
+            // The looping Die clip sent DiedOver twice: its second Idle comes a second later.
+            Game.Run(action == "Die" ? "wait 1.15" : "wait 0.15");
             Assert.Equal("Idle", anim.state);
         }
         Assert.True(bite && die);
