@@ -90,10 +90,15 @@ public static class Program
     }
 
     // Found by name anywhere in the loaded scene, active or not; "a/b" is b under the first a.
-    private static GameObject _Find(string name)
+    private static GameObject _Lookup(string name)
     {
         string[] path = name.Split('/', 2);
-        var go = Engine.Find<Transform>(true).Select(t => path.Length == 1 ? t : t.name == path[0] ? t.Find(path[1]) : null).FirstOrDefault(t => t != null && t.name == path[path.Length - 1])?.gameObject;
+        return Engine.Find<Transform>(true).Select(t => path.Length == 1 ? t : t.name == path[0] ? t.Find(path[1]) : null).FirstOrDefault(t => t != null && t.name == path[path.Length - 1])?.gameObject;
+    }
+
+    private static GameObject _Find(string name)
+    {
+        var go = _Lookup(name);
         if (go == null)
         {
             Engine.Print("error: no object " + name);
@@ -126,13 +131,9 @@ public static class Program
         {
             return;
         }
-        object value = arg;
+        object value = arg == null ? null : (object)_Lookup(arg) ?? arg;
         bool flag;
-        if (arg != null && Engine.Find<Transform>(true).Any(t => t.name == arg))
-        {
-            value = _Find(arg);
-        }
-        else if (bool.TryParse(arg, out flag))
+        if (value is string && bool.TryParse(arg, out flag))
         {
             value = flag;
         }
