@@ -75,7 +75,7 @@ public class CaptureShotController : Single<CaptureShotController>
     {
         System.DateTime t = System.DateTime.Now;
         // 将图片名字设置为 IMG_日期时间
-        string fileName = string.Format("IMG_{0}{1}{2}{3}{4}{5}.jpg", t.Year, t.Month, t.Day, t.Hour, t.Minute, t.Second);
+        string fileName = string.Format("IMG_{0:yyyyMMddHHmmssfff}.png", t);
         return fileName;
     }
 

@@ -64,6 +64,8 @@ public class DragonAnimatorController : Single<DragonAnimatorController>
     public void PlayRandom()
     {
 		Dragon activeDragon = Single<GameManager>.get.activeDragon;
+        if (activeDragon == null)
+            return;
         // 重置动画播放计数器
         activeDragon.AnimLoopCount = 0;
         

@@ -321,6 +321,7 @@ public class PlayMenuPanel : Single<PlayMenuPanel>
                 _prevSendTime = Time.time;
                 SendOk.SetActive(true);
             }
+            www.Dispose();
         }
     }
 

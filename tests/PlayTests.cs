@@ -39,6 +39,13 @@ public class PlayTests
             Assert.Equal("Idle", anim.state);
         }
         Assert.True(bite && die);
+
+        // Both cards seen in one frame: the rescan resets only the active Triceratops, and a tap
+        // on the Raptor left standing finds no active dinosaur.
+        Game.Play();
+        Game.Run("detect Raptor", "detect Triceratops", "wait 1", "click PlayMenuPanel OnRescanConfirmButtonClicked");
+        string tap = Game.Run("touch 515,360", "lift", "wait 0.1");
+        Assert.DoesNotContain("error", tap);
     }
 
     [Fact]
@@ -129,7 +136,16 @@ public class PlayTests
         string path = album.Substring(album.IndexOf("(/sdcard/DCIM/Camera/IMG_") + 1).TrimEnd(')');
         Assert.True(File.Exists(path));
         Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "IMG_*"));
+
+        // A second shot in the same second, a real moment later, keeps the first.
+        System.Threading.Thread.Sleep(2);
+        output = Game.Run("click PlayMenuPanel OnCaptureButtonClicked", "wait 1");
+        album = output.Split('\n').Single(l => l.Contains("refreshAlbum"));
+        string second = album.Substring(album.IndexOf("(/sdcard/DCIM/Camera/IMG_") + 1).TrimEnd(')');
+        Assert.NotEqual(path, second);
+        Assert.True(File.Exists(path) && File.Exists(second));
         File.Delete(path);
+        File.Delete(second);
     }
 
     // 8000 Hz mono: silence, then a tone of 0.3 from 'loud' seconds on.

@@ -238,7 +238,7 @@ namespace UnityEngine
     /// A real HTTP request, GET or a POST of the form, through the http_proxy setting; error is set
     /// when it fails or the status is not 2xx. It is done when constructed.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public string text, error;
 
@@ -267,6 +267,11 @@ namespace UnityEngine
             {
                 Engine.Print("WWW error " + error);
             }
+        }
+
+        // The request's client is released when it ends, so nothing is left to free here.
+        public void Dispose()
+        {
         }
     }
 
