@@ -132,16 +132,19 @@ public class PlayTests
         output += Game.Run("wait 0.0167");
         Assert.Equal(1f, menu.alpha);
         output += Game.Run("wait 1");
-        string album = output.Split('\n').Single(l => l.Contains("refreshAlbum"));
-        string path = album.Substring(album.IndexOf("(/sdcard/DCIM/Camera/IMG_") + 1).TrimEnd(')');
+        // The gallery path that refreshAlbum was given.
+        Func<string, string> albumPath = printed =>
+        {
+            string album = printed.Split('\n').Single(l => l.Contains("refreshAlbum"));
+            return album.Substring(album.IndexOf("(/sdcard/DCIM/Camera/IMG_") + 1).TrimEnd(')');
+        };
+        string path = albumPath(output);
         Assert.True(File.Exists(path));
         Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "IMG_*"));
 
         // A second shot in the same second, a real moment later, keeps the first.
         System.Threading.Thread.Sleep(2);
-        output = Game.Run("click PlayMenuPanel OnCaptureButtonClicked", "wait 1");
-        album = output.Split('\n').Single(l => l.Contains("refreshAlbum"));
-        string second = album.Substring(album.IndexOf("(/sdcard/DCIM/Camera/IMG_") + 1).TrimEnd(')');
+        string second = albumPath(Game.Run("click PlayMenuPanel OnCaptureButtonClicked", "wait 1"));
         Assert.NotEqual(path, second);
         Assert.True(File.Exists(path) && File.Exists(second));
         File.Delete(path);
