@@ -73,11 +73,11 @@ public class GameManager : Single<GameManager>
     IEnumerator _AutoCheckVersion() {
         yield return IGetVersion();
 
-        // The update prompt shows only when the fetched version parses above 1.5. A network error
-        // skips the comparison.
-        if (_version != "NetError")
+        // The update prompt shows only when the fetched version parses above this build's
+        // Statics.Config.Version. A network error skips the comparison.
+        if (_version != Statics.Error.Net)
         {
-            if (float.Parse("1.5") < float.Parse(_version))
+            if (float.Parse(Statics.Config.Version) < float.Parse(_version))
             {
                 Single<UIManager>.get.AutoVersionCheck.SetActive(true);
             }
@@ -88,15 +88,13 @@ public class GameManager : Single<GameManager>
 	{
         WWW www = new WWW("http://www.dinotoys.example/MobileGame/index.php/DinoPark/Utils/getVersion?platform=android");
 		yield return www;
-        // Any request error stores the marker "NetError" instead of a version.
+        // Any request error stores the marker Statics.Error.Net instead of a version.
         if (www.error != null) {
-            _version = "NetError";
+            _version = Statics.Error.Net;
         }else{
-            string rst = www.text;
-            JsonData jd;
-            jd = JsonMapper.ToObject(rst);
+            JsonData jd = JsonMapper.ToObject(www.text);
             // The response must be JSON with a "version" field.
-            _version = jd["version"].ToString();
+            _version = jd[Statics.Key.Version].ToString();
         }
 	}
 
