@@ -123,7 +123,7 @@ public class Dragon : MonoBehaviour
         // The controller acts on GameManager's active dragon, which is still this one when
         // GameManager resets it.
         Single<DragonAnimatorController>.get.Idle();
-        SetTrigger("Frozen");
+        SetTrigger(Statics.Trigger.Frozen);
 
         _isActive = false;
     }
@@ -138,7 +138,7 @@ public class Dragon : MonoBehaviour
         {
             transform.localScale += Vector3.one * GetComponent<GestureControl>()._MinScale;
         }
-        SetTrigger("Active");
+        SetTrigger(Statics.Trigger.Active);
 
         _isActive = true;
     }
@@ -162,13 +162,13 @@ public class Dragon : MonoBehaviour
         else
         {
             AnimLoopCount = 0;
-            if (!IsPlaying("Idle"))
+            if (!IsPlaying(Statics.AnimClipName.Idle))
             {
-                SetTrigger("Idle");
+                SetTrigger(Statics.Trigger.Idle);
             }
-            if (!IsPlaying("None"))
+            if (!IsPlaying(Statics.AnimClipName.None))
             {
-                SetTrigger("Frozen");
+                SetTrigger(Statics.Trigger.Frozen);
             }
         }
     }
@@ -276,13 +276,13 @@ public class Dragon : MonoBehaviour
         }
         else
         {
-            if (!IsPlaying("Idle"))
+            if (!IsPlaying(Statics.AnimClipName.Idle))
             {
-                SetTrigger("Idle");
+                SetTrigger(Statics.Trigger.Idle);
             }
-            if (!IsPlaying("None"))
+            if (!IsPlaying(Statics.AnimClipName.None))
             {
-                SetTrigger("Frozen");
+                SetTrigger(Statics.Trigger.Frozen);
             }
         }
     }
@@ -295,13 +295,13 @@ public class Dragon : MonoBehaviour
         }
         else
         {
-            if (!IsPlaying("Idle"))
+            if (!IsPlaying(Statics.AnimClipName.Idle))
             {
-                SetTrigger("Idle");
+                SetTrigger(Statics.Trigger.Idle);
             }
-            if (!IsPlaying("None"))
+            if (!IsPlaying(Statics.AnimClipName.None))
             {
-                SetTrigger("Frozen");
+                SetTrigger(Statics.Trigger.Frozen);
             }
         }
     }

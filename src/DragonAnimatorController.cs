@@ -15,45 +15,45 @@ public class DragonAnimatorController : Single<DragonAnimatorController>
     public void Walk()
     {
         Dragon dragon = Single<GameManager>.get.activeDragon;
-        if (dragon != null && !dragon.IsPlaying("Walk"))
+        if (dragon != null && !dragon.IsPlaying(Statics.AnimClipName.Walk))
         {
-            dragon.SetTrigger("Walk");
+            dragon.SetTrigger(Statics.Trigger.Walk);
         }
     }
 
     public void Run()
     {
         Dragon dragon = Single<GameManager>.get.activeDragon;
-        if (dragon != null && !dragon.IsPlaying("Run"))
+        if (dragon != null && !dragon.IsPlaying(Statics.AnimClipName.Run))
         {
-            dragon.SetTrigger("Run");
+            dragon.SetTrigger(Statics.Trigger.Run);
         }
     }
     
     public void Bite()
     {
         Dragon dragon = Single<GameManager>.get.activeDragon;
-        if (dragon != null && !dragon.IsPlaying("Bite"))
+        if (dragon != null && !dragon.IsPlaying(Statics.AnimClipName.Bite))
         {
-            dragon.SetTrigger("Bite");
+            dragon.SetTrigger(Statics.Trigger.Bite);
         }
     }
 
     public void Die()
     {
 		Dragon dragon = Single<GameManager>.get.activeDragon;
-        if (dragon != null && !dragon.IsPlaying("Die"))
+        if (dragon != null && !dragon.IsPlaying(Statics.AnimClipName.Die))
         {
-            dragon.SetTrigger("Die");
+            dragon.SetTrigger(Statics.Trigger.Die);
         }
     }
 
 	public void Idle()
 	{
 		Dragon dragon = Single<GameManager>.get.activeDragon;
-		if(dragon != null && dragon.IsPlaying("Idle") == false)
+		if(dragon != null && dragon.IsPlaying(Statics.AnimClipName.Idle) == false)
 		{
-			dragon.SetTrigger("Idle");
+			dragon.SetTrigger(Statics.Trigger.Idle);
 		}
 	}
 
@@ -72,12 +72,12 @@ public class DragonAnimatorController : Single<DragonAnimatorController>
         // _canPlay flips on every call but is forced true while Idle is playing.
         _canPlay = !_canPlay;
         
-        if (activeDragon.IsPlaying("Idle"))
+        if (activeDragon.IsPlaying(Statics.AnimClipName.Idle))
             _canPlay = true;
 
         if (_canPlay)
         {
-			if (activeDragon != null && activeDragon.IsPlaying("Idle"))
+			if (activeDragon != null && activeDragon.IsPlaying(Statics.AnimClipName.Idle))
             {
                 int rnd = Random.Range(0, 4);
                 // 确保两次出现的动画都不一样

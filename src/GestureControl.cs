@@ -39,7 +39,7 @@ public class GestureControl : MonoBehaviour
                     RaycastHit hit;
                     if (Physics.Raycast(ray, out hit))
                     {
-                        if (hit.collider.tag == "Dragon")
+                        if (hit.collider.tag == Statics.Tag.Dragon)
                         {
                             StartCoroutine(_IOnDrag());
                         }
@@ -136,7 +136,7 @@ public class GestureControl : MonoBehaviour
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit))
             {
-                if (hit.collider.tag == "Dragon")
+                if (hit.collider.tag == Statics.Tag.Dragon)
                 {
                     _isPressing = true;
                 }
