@@ -50,11 +50,11 @@ public class StartMenuController : Single<StartMenuController>
         // Async loads stop at 0.9 progress until activation is allowed, so the test uses 0.89.
         if (_op == null || _op.progress < 0.89f)
         {
-            Process.value = Mathf.Lerp(Process.value, 0.9f,  1f * Time.deltaTime);
+            Process.value = Mathf.Lerp(Process.value, 0.9f,  _Speed * Time.deltaTime);
         }
         else
         {
-            Process.value = Mathf.Lerp(Process.value, 0.95f, 1f * Time.deltaTime);
+            Process.value = Mathf.Lerp(Process.value, 0.95f, _Speed * Time.deltaTime);
             if (!_op.allowSceneActivation)
             {
                 // Shows the start screen for at least 7 seconds after startup and lifts the mask
