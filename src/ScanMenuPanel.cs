@@ -19,11 +19,11 @@ public class ScanMenuPanel : Single<ScanMenuPanel>
     {
         if (Screen.width < Screen.height)
         {
-            _IInitGraphicAnchor(Enums.ScreenState.Vertical);
+            _InitGraphicAnchor(Enums.ScreenState.Vertical);
         }
         else
         {
-            _IInitGraphicAnchor(Enums.ScreenState.Horizontal);
+            _InitGraphicAnchor(Enums.ScreenState.Horizontal);
         }
     }
 
@@ -93,7 +93,7 @@ public class ScanMenuPanel : Single<ScanMenuPanel>
         }
     }
 
-    private void _IInitGraphicAnchor(Enums.ScreenState state)
+    private void _InitGraphicAnchor(Enums.ScreenState state)
     {
         StartCoroutine(_ISetGraphicAnchor(state));
     }
