@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 6, 7, 10, 11, 12, 13, 16, 17 and 19 of jobs.md.
+// Play with a dinosaur in view: gestures, toolbars, the play menu and its windows.
 public class PlayTests
 {
     [Fact]

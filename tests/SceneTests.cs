@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 2, 4, 8, 9 and 18 of jobs.md, through the scenes as the program builds them.
+// Start, scan, rescan, back and focus, through the scenes as the program builds them.
 public class SceneTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// Jobs 3, 14 and 15 of jobs.md, with the server stand-in on a free local port.
+// Version check, about window and feedback form, with the server stand-in on a free local port.
 public class ServerTests
 {
     [Fact]
