@@ -77,7 +77,7 @@ public class DragonAnimatorController : Single<DragonAnimatorController>
 
         if (_canPlay)
         {
-			if (activeDragon != null && activeDragon.IsPlaying(Statics.AnimClipName.Idle))
+			if (activeDragon.IsPlaying(Statics.AnimClipName.Idle))
             {
                 int rnd = Random.Range(0, 4);
                 // 确保两次出现的动画都不一样
